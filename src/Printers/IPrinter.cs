@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace PelneRel.Printers;
+/// <summary>
+/// A driver must connect before printing a receipt and disconnect afterwards.
+/// </summary>
+public interface IPrinter
+{
+    bool Connect();
+    void Disconnect();
+    (int IsSuccess, string Message) PrintReceipt(List<Product> _products, Receipt _settings);
+}
