@@ -53,7 +53,7 @@ namespace PelneRel
         public static async Task InitPaymentNames()
         {
             var data = await APIRawResponse($"orders/payment/map/", null, HttpMethod.Get, true);
-            paymentIdToName = JsonHelpers.DeserializeObject<List<ApiloPaymentType>>(data)
+            paymentIdToName = JsonHelpers.DeserializeObject<List<ApiloPaymentType>>(data, new JsonSerializerSettings())
                 .ToDictionary(x => x.Id, x => x.Name);
         }
         public static void InitApi()

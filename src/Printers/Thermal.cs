@@ -130,7 +130,7 @@ namespace PelneRel.Printers
 
 			return stopkaText;
 		}
-		public (int numerParagonu, string numerZamowienia) PrintReceipt(List<Product> _products, Receipt _settings)
+		public (int ret, string id) PrintReceipt(List<Product> _products, Receipt _settings)
 		{
 			int result = -1;
 			bool anyLocked = false;
