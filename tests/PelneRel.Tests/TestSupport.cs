@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -31,6 +30,7 @@ namespace PelneRel.Tests
         /// </summary>
         public static async Task<UserSettings> FreshSettings(Action<UserSettings> change = null)
         {
+            Ui.Start();
             DeleteDb();
             File.Delete(Journal);
             await UserSettings.ReadFromDatabase();
@@ -105,43 +105,73 @@ namespace PelneRel.Tests
     }
 
     /// <summary>
-    /// Runs a test on a UI thread of its own, with the Windows Forms message loop pumped, and
-    /// answers the message boxes that the program shows, keeping their texts.
+    /// Runs tests on one UI thread with a Windows Forms message loop (Mono binds its Windows Forms
+    /// synchronization context to the first thread that makes one), and answers the message boxes
+    /// that the program shows, keeping their texts.
     /// </summary>
     internal static class Ui
     {
         public static readonly List<string> Messages = new List<string>();
+        private static SynchronizationContext context;
+
+        /// <summary>
+        /// Starts the UI thread, before any control is made.
+        /// </summary>
+        public static void Start()
+        {
+            lock (Messages)
+            {
+                if (context != null)
+                {
+                    return;
+                }
+                SynchronizationContext made = null;
+                var ready = new ManualResetEventSlim();
+                var thread = new Thread(() =>
+                {
+                    made = new WindowsFormsSynchronizationContext();
+                    SynchronizationContext.SetSynchronizationContext(made);
+                    var closer = new System.Windows.Forms.Timer { Interval = 50 };
+                    closer.Tick += (s, e) => CloseMessageBoxes();
+                    closer.Start();
+                    ready.Set();
+                    Application.Run();
+                });
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.IsBackground = true;
+                thread.Start();
+                ready.Wait();
+                context = made;
+            }
+        }
 
         public static void Run(Func<Task> body, int seconds = 60)
         {
-            Exception error = null;
-            var thread = new Thread(() =>
+            Start();
+            var done = new TaskCompletionSource<bool>();
+            context.Post(async _ =>
             {
-                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
                 Messages.Clear();
-                var closer = new System.Windows.Forms.Timer { Interval = 50 };
-                closer.Tick += (s, e) => CloseMessageBoxes();
-                closer.Start();
-                var task = body();
-                var deadline = DateTime.Now.AddSeconds(seconds);
-                while (!task.IsCompleted && DateTime.Now < deadline)
+                try
                 {
-                    Application.DoEvents();
-                    Thread.Sleep(5);
+                    await body();
+                    done.SetResult(true);
                 }
-                closer.Stop();
-                foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+                catch (Exception e)
                 {
-                    form.Dispose();
+                    done.SetException(e);
                 }
-                error = task.IsCompleted ? task.Exception?.InnerException : new TimeoutException("UI test did not finish");
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (error != null)
+                finally
+                {
+                    foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        form.Dispose();
+                    }
+                }
+            }, null);
+            if (!done.Task.Wait(TimeSpan.FromSeconds(seconds)))
             {
-                ExceptionDispatchInfo.Capture(error).Throw();
+                throw new TimeoutException("UI test did not finish: " + string.Join(" / ", Messages));
             }
         }
 
