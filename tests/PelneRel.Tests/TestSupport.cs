@@ -22,7 +22,7 @@ namespace PelneRel.Tests
     {
         public static readonly string DbFile = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\PelneRel\database.sqlite";
         public static readonly string Stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs"));
-        public static readonly string Journal = Path.Combine(Environment.GetEnvironmentVariable("TMPDIR") ?? "/tmp", "pelnerel-printout.txt");
+        public static readonly string Journal = PelneRel.Stubs.PrintoutJournal.FilePath;
 
         /// <summary>
         /// A new settings database with the program's defaults and the given changes stored, the
