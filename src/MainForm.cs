@@ -601,7 +601,7 @@ namespace PelneRel
             switch (UserSettings.CurrentSettings.ApplicationType)
             {
                 case ApplicationType.Sellasist:
-                    response = await Functions.API("statuses", null, HttpMethod.Get);
+                    response = await Functions.API("statuses", null, HttpMethod.Get, forceInit: true);
                     if (response != null)
                     {
                         await InitSellasistData();
@@ -629,7 +629,7 @@ namespace PelneRel
                             }
                         }
 
-                        response = await Functions.API("", null, HttpMethod.Get);
+                        response = await Functions.API("", null, HttpMethod.Get, forceInit: true);
                         if (response != null)
                         {
                             try
@@ -647,7 +647,7 @@ namespace PelneRel
                     break;
                 case ApplicationType.Shoper:
                     // For Shoper, fetching new receipts doubles as the token check.
-                    response = await Functions.API("getNewReceipts", null, HttpMethod.Get);
+                    response = await Functions.API("getNewReceipts", null, HttpMethod.Get, forceInit: true);
                     break;
             }
 

@@ -162,6 +162,35 @@ namespace PelneRel.Tests
         }
 
         [Fact]
+        public void Changed_token_is_checked_at_the_new_address_and_platform_and_printing_reports_there()
+        {
+            using (var second = new ShopServer())
+            {
+                Ui.Run(async () =>
+                {
+                    await server.Settings(ApplicationType.Sellasist, s => s.Protocol = "Posnet");
+                    var form = await Ui.ShownMainForm();
+                    var check = Ui.Field<Button>(form, "bCheckToken");
+                    Ui.Call(form, "bCheckToken_Click");
+                    await Ui.Until(() => check.Text == "Zmień token");
+
+                    Ui.Call(form, "bCheckToken_Click");
+                    Ui.Field<ComboBox>(form, "cbAppType").SelectedItem = ApplicationType.Shoper;
+                    await Ui.Settle();
+                    Ui.Field<TextBox>(form, "tToken").Text = "shoper-test-token";
+                    Ui.Field<TextBox>(form, "tApiBaseUrl").Text = second.Url;
+                    Ui.Call(form, "bCheckToken_Click");
+                    await Ui.Until(() => check.Text == "Zmień token");
+
+                    Assert.DoesNotContain("Token jest niepoprawny lub nieaktywny", Ui.Messages);
+                    UserSettings.CurrentSettings.SetPrinterImplementation();
+                    PrintingJob.Print(null, EventArgs.Empty);
+                    await Ui.Until(() => second.Output.Contains("Shoper receipt"));
+                });
+            }
+        }
+
+        [Fact]
         public void Printing_tick_prints_each_receipt_and_reports_the_printers_number_or_its_error()
         {
             Ui.Run(async () =>
