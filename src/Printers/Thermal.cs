@@ -94,9 +94,9 @@ namespace PelneRel.Printers
 			string stopkaText = "";
 
 			if(_settings.NrZamowienia.Length > 30)
-				_settings.NrZamowienia.Substring(0, 30);
+				_settings.NrZamowienia = _settings.NrZamowienia.Substring(0, 30);
 			if (_settings.NumerParagonu.Length > 30)
-				_settings.NumerParagonu.Substring(0, 30);
+				_settings.NumerParagonu = _settings.NumerParagonu.Substring(0, 30);
 
 			if (UserSettings.CurrentSettings.Protocol.Equals("Novitus"))
 				switch (UserSettings.CurrentSettings.Stopka)

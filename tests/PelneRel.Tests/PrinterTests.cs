@@ -73,13 +73,14 @@ namespace PelneRel.Tests
                 new Product { Name = "Kubek", Quantity = 2, Tax_rate = "8", Price_brutto = 1250, RebatePercentage = 10 },
                 new Product { Name = "Rabat", Quantity = 1, Tax_rate = "8", Price_brutto = -50 });
             receipt.MetodaPlatnosci = payment;
+            receipt.NrZamowienia = "ZAM-2026-12-13-0000000000001234567";
 
             await Print("Thermal", receipt, change: s => s.Stopka = 1);
 
             var journal = Env.JournalText;
             Assert.Contains("line 1: Kubek x 2 B 12.50 = 25.00, discount 10.00", journal);
             Assert.Contains("discount 0.50", journal);
-            Assert.Contains("footer #ZAM-1#", journal);
+            Assert.Contains("footer #ZAM-2026-12-13-000000000000123#", journal);
             Assert.Contains(paymentLine, journal);
         }
 
