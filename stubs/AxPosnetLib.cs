@@ -20,7 +20,7 @@ namespace AxPosnetLib
             return 0;
         }
 
-        public int ConnectTcp(string host, short port)
+        public int ConnectTcp(string host, int port)
         {
             PrintoutJournal.Write("Posnet", $"connect {host}:{port}");
             connected = true;

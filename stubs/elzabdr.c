@@ -75,6 +75,12 @@ int pReceiptItemEx(int sale, const char *name, int rate, int message, int quanti
 {
     if (!receipt_open)
         return 1;
+    /* The quantity has mp decimal places: 750 with 3 places is 0.750. */
+    int scale = 1;
+    for (int i = 0; i < mp; i++)
+        scale *= 10;
+    if (mp > 0)
+        return journal("line %s x %d.%0*d rate %d price %d", name, quantity / scale, mp, quantity % scale, rate, price);
     return journal("line %s x %d rate %d price %d", name, quantity, rate, price);
 }
 

@@ -37,16 +37,12 @@ namespace PelneRel.Printers
                 int timeout = 5;
                 if (regexport.Success)
                 {
-                    // Strips the literal upper-case "COM", so a lower-case "com3" that passed the
-                    // case-insensitive match would leave "com3" and int.Parse would throw into the
-                    // catch below.
-                    ConnectionNumber = CommunicationInit(int.Parse(regexport.Value.Replace("COM", "")), int.Parse(CurrentSettings.ComPortSpeed), timeout);
+                    // Drops the three letters of "COM", in whatever case the match accepted.
+                    ConnectionNumber = CommunicationInit(int.Parse(regexport.Value.Substring(3)), int.Parse(CurrentSettings.ComPortSpeed), timeout);
                 }
                 else if (regexip.Success)
                 {
-                    // Int16.Parse throws for ports above 32767 although the regex allows five
-                    // digits; the catch turns that into a logged false.
-                    ConnectionNumber = CommunicationInit2(regexip.Groups["host"].Value, Int16.Parse(regexip.Groups["port"].Value), timeout);
+                    ConnectionNumber = CommunicationInit2(regexip.Groups["host"].Value, int.Parse(regexip.Groups["port"].Value), timeout);
                 }
                 else
                 {
@@ -298,9 +294,10 @@ namespace PelneRel.Printers
                         if (p.Price_brutto > 0)
                         {
                             // Quantity and price are passed as integers, so Price_brutto is
-                            // expected in the smallest currency unit and quantity as a whole
-                            // number; fractional quantities are rounded by Convert.ToInt32.
-                            this.ConnectionNumber = ret = pReceiptItemEx(1, p.Name, int.Parse(GetPTU(p.Tax_rate)), 0, Convert.ToInt32(p.Quantity), 0, "", Convert.ToInt32(p.Price_brutto));
+                            // expected in the smallest currency unit. A fractional quantity goes
+                            // with three decimal places (MP): 0.75 is sent as 750.
+                            int mp = p.Quantity % 1 == 0 ? 0 : 3;
+                            this.ConnectionNumber = ret = pReceiptItemEx(1, p.Name, int.Parse(GetPTU(p.Tax_rate)), 0, Convert.ToInt32(p.Quantity * (mp == 0 ? 1 : 1000)), mp, "", Convert.ToInt32(p.Price_brutto));
                             if (ret != 0)
                             {
                                 throw new Exception("Błąd pozycji: 'na" + p.Name + "\til" + p.Quantity.ToString() + "\tvt" + GetPTU(p.Tax_rate) + "\tpr" + p.Price_brutto.ToString() + "'");

@@ -37,7 +37,7 @@ namespace PelneRel.Printers
                 }
                 else if (regexip.Success)
                 {
-                    ConnectionNumber = lvPosnet.ConnectTcp(regexip.Groups["host"].Value, Int16.Parse(regexip.Groups["port"].Value));
+                    ConnectionNumber = lvPosnet.ConnectTcp(regexip.Groups["host"].Value, int.Parse(regexip.Groups["port"].Value));
                 }
                 else
                 {
@@ -258,7 +258,7 @@ namespace PelneRel.Printers
                         }
                         else if (p.Price_brutto < 0)
                         {
-                            rebateTotal += (p.Quantity * Math.Abs(p.Price_brutto));
+                            rebateTotal += Math.Round(p.Quantity * Math.Abs(p.Price_brutto));
                         }
                     }
 
@@ -274,7 +274,8 @@ namespace PelneRel.Printers
                     // otherwise it is ignored and the payment total still subtracts it.
                     if (rebateTotal > 0 && rebateTotal < comalTotal)
                     {
-                        // Discount value is the integer part of the summed negative lines.
+                        // Discount value is the sum of the negative lines, each rounded to a whole
+                        // hundredth, so the payment total below subtracts the same amount.
                         if (Frame("trdiscntsubtot", "rd1\trw" + ((int)rebateTotal).ToString()) == null)
                         {
                             throw new Exception("Błąd rabatu: " + _settings.NumerParagonu + "(" + _settings.NrZamowienia + ")");

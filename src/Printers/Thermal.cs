@@ -158,7 +158,12 @@ namespace PelneRel.Printers
 					{
 						string odpowiedz = Frame("$g" + product.Name + (char)13 + GetPTULetter(product.Tax_rate) + '/');
 						Log("$g" + product.Name + (char)13 + GetPTULetter(product.Tax_rate) + '/', "tw");
-						if (odpowiedz.IndexOf("$G1") > -1)
+						if (odpowiedz == null)
+						{
+							anyLocked = true;
+							Log("Towar błąd '" + product.Name + "'", "PrintReceipt");
+						}
+						else if (odpowiedz.IndexOf("$G1") > -1)
 						{
 							int moveB = (odpowiedz.IndexOf('/') + 1);
 							int znakowB = odpowiedz.IndexOf('/', odpowiedz.IndexOf('/') + 1) - moveB;
@@ -174,7 +179,7 @@ namespace PelneRel.Printers
 					throw new Exception(messageToShow);
 				}
 				else {
-					result = lvThermal.LBTRSHDR((short)(_products.Count), (short)(0), "", "", "");
+					result = lvThermal.LBTRSHDR((short)(_products.FindAll(p => p.Price_brutto > 0).Count), (short)(0), "", "", "");
 
 					decimal productsValue = 0;
 					decimal discounted = 0;
@@ -207,7 +212,7 @@ namespace PelneRel.Printers
 								throw new Exception("Błąd pozycji: LBTRSLN(" + product.Name + "," + product.Quantity.ToString("0.00").Replace(',', '.') + "," + GetPTULetter(product.Tax_rate) + "," + product.Price_brutto.ToString() + ") = " + result);
 							}
 							productsValue += (product.Quantity * (product.Price_brutto / 100));
-							productsValue -= Math.Round((decimal)productDiscountedValue);
+							productsValue -= Math.Round((decimal)productDiscountedValue, 2);
 							i++;
 						}
 						else

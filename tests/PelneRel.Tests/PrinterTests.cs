@@ -31,7 +31,7 @@ namespace PelneRel.Tests
         [Theory]
         [InlineData("Posnet", "COM1")]
         [InlineData("Posnet", "127.0.0.1:6666")]
-        [InlineData("Elzab", "COM2")]
+        [InlineData("Elzab", "com2")]
         [InlineData("Thermal", "COM3")]
         public async Task Each_driver_prints_a_receipt_and_returns_the_printers_number(string protocol, string connection)
         {
@@ -64,9 +64,9 @@ namespace PelneRel.Tests
         }
 
         [Theory]
-        [InlineData("gotówka", "payment 0  22.50")]
-        [InlineData("karta", "payment 1  22.50")]
-        [InlineData("PayU", "payment 4 PayU 22.50")]
+        [InlineData("gotówka", "payment 0  22.00")]
+        [InlineData("karta", "payment 1  22.00")]
+        [InlineData("PayU", "payment 4 PayU 22.00")]
         public async Task Thermal_sends_line_discount_receipt_discount_footer_and_payment_type(string payment, string paymentLine)
         {
             var receipt = Env.SampleReceipt(
@@ -78,6 +78,7 @@ namespace PelneRel.Tests
             await Print("Thermal", receipt, change: s => s.Stopka = 1);
 
             var journal = Env.JournalText;
+            Assert.Contains("begin, 1 lines", journal);
             Assert.Contains("line 1: Kubek x 2 B 12.50 = 25.00, discount 10.00", journal);
             Assert.Contains("discount 0.50", journal);
             Assert.Contains("footer #ZAM-2026-12-13-000000000000123#", journal);
@@ -89,6 +90,7 @@ namespace PelneRel.Tests
         {
             var receipt = Env.SampleReceipt(
                 new Product { Name = "Kubek", Quantity = 2, Tax_rate = "5", Price_brutto = 1250 },
+                new Product { Name = "Ser", Quantity = 0.75m, Tax_rate = "5", Price_brutto = 4000 },
                 new Product { Name = "Rabat", Quantity = 1, Tax_rate = "5", Price_brutto = -300 });
             receipt.NIP = "1234563218";
 
@@ -97,6 +99,7 @@ namespace PelneRel.Tests
             var journal = Env.JournalText;
             Assert.Contains("NIP 1234563218", journal);
             Assert.Contains("line Kubek x 2 rate 3 price 1250", journal);
+            Assert.Contains("line Ser x 0.750 rate 3 price 4000", journal);
             Assert.Contains("footer line 12: PAR/1", journal);
             Assert.Contains("footer line 2: Gotówka", journal);
             Assert.Contains("discount 300 type 1", journal);
