@@ -265,12 +265,12 @@ namespace PelneRel
                         };
                         foreach (var product in row["products"])
                         {
-                            if (((int)product["quantity"] < 0) || ((decimal)product["price_brutto"] == 0)) continue;
+                            if (((decimal)product["quantity"] < 0) || ((decimal)product["price_brutto"] == 0)) continue;
                             _rec.Products.Add(new
                                 Product()
                             {
                                 Name = (string)product["name"],
-                                Quantity = (int)product["quantity"],
+                                Quantity = (decimal)product["quantity"],
                                 Tax_rate = (string)product["tax_rate"],
                                 Price_brutto = (int)(((decimal)product["price_brutto"]) * 100),
                             });
@@ -327,7 +327,7 @@ namespace PelneRel
 
                         jsonContent += "\"number\": \"" + receipt.NumerParagonu + "\",";
                         jsonContent +=
-    $@"""createdAt"": ""{DateTime.Now:yyyy-MM-ddTHH:mm:ssZ}"",
+    $@"""createdAt"": ""{DateTime.UtcNow:yyyy-MM-ddTHH:mm:ssZ}"",
   ""status"": {(receiptStatus <= 0 ? "4" : "1")},
   ""preferences"": {{
     ""message"": """"
@@ -340,8 +340,8 @@ namespace PelneRel
                     case Database.Models.ApplicationType.Shoper:
                         string formparams = string.Format("receipt_id={0}&receipt_nr={1}&date={2}&printer_error={3}", receipt.IdParagonu, receipt.NumerParagonu, DateTimeOffset.UtcNow.ToUnixTimeSeconds(), receiptStatus <= 0 ? "true" : "false");
                         Logs(formparams);
-                        while (await API("setOrderReceipt", formparams, HttpMethod.Post) is null)
-                            System.Threading.Thread.Sleep(1000);
+                        while (await API("setOrderReceipt", formparams, HttpMethod.Post) is null && MainForm.printReceiptTimer != null)
+                            await Task.Delay(1000);
                         break;
                 }
             } catch (Exception e)

@@ -371,12 +371,12 @@ namespace PelneRel
                         foreach (var produkt in receipt_res_s["products"])
                         {
                             
-                            if ((int)produkt["quantity"] >= 0 && (decimal)produkt["price_brutto"] != 0)
+                            if ((decimal)produkt["quantity"] >= 0 && (decimal)produkt["price_brutto"] != 0)
                             {
                                 _rec.Products.Add(new Product()
                                 {
                                     Name = (string)produkt["name"],
-                                    Quantity = (int)produkt["quantity"],
+                                    Quantity = (decimal)produkt["quantity"],
                                     Tax_rate = (string)produkt["tax_rate"],
                                     Price_brutto = (int)((decimal)produkt["price_brutto"] * 100),
                                 });
@@ -398,8 +398,10 @@ namespace PelneRel
     
         /// <summary>
         /// Reports the printer's receipt number and outcome back to the service. A status of zero
-        /// or less means the print failed. Every exception is logged and swallowed, so callers
-        /// never see a failure.
+        /// or less means the print failed. A report the service does not accept is sent again
+        /// once a second while printing runs (the stop button drops the print timer), so a
+        /// printed receipt is not listed and printed again. Every exception is logged and
+        /// swallowed, so callers never see a failure.
         /// </summary>
         public static async Task SetReceipt(Receipt receipt, int receiptStatus)
         {
@@ -425,7 +427,10 @@ namespace PelneRel
                                     $"\"comments\": \"{HttpUtility.JavaScriptStringEncode(receipt.Error)}\"";
 
                             _req += "}";
-                            await APIRawResponse($"operationdocuments/{receipt.IdParagonu}", null, HttpMethod.Put, false, _req);
+                            while (await APIRawResponse($"operationdocuments/{receipt.IdParagonu}", null, HttpMethod.Put, false, _req) == null && MainForm.printReceiptTimer != null)
+                            {
+                                await Task.Delay(1000);
+                            }
                         }
                         else
                         {
@@ -440,7 +445,10 @@ namespace PelneRel
                                     $"\"add_informations\": \"{HttpUtility.JavaScriptStringEncode(receipt.Error)}\"";
 
                             _req += "}";
-                            await APIRawResponse($"receipts/{receipt.IdParagonu}", null, HttpMethod.Put, false, _req);
+                            while (await APIRawResponse($"receipts/{receipt.IdParagonu}", null, HttpMethod.Put, false, _req) == null && MainForm.printReceiptTimer != null)
+                            {
+                                await Task.Delay(1000);
+                            }
                         }
 
                         break;
@@ -469,7 +477,10 @@ namespace PelneRel
 
                         var _body = _reqGo.ToString(Formatting.None);
 
-                        await API($"finance/documents/{receipt.IdParagonu}/documents/", null, HttpMethod.Post, false, _body);
+                        while (await API($"finance/documents/{receipt.IdParagonu}/documents/", null, HttpMethod.Post, false, _body) == null && MainForm.printReceiptTimer != null)
+                        {
+                            await Task.Delay(1000);
+                        }
                         break;
 
                     case ApplicationType.Shoper:
@@ -479,11 +490,10 @@ namespace PelneRel
                         string json = $"receipt_id={receipt.IdParagonu}&receipt_nr={receipt.NumerParagonu}&date={DateTimeOffset.UtcNow.ToUnixTimeSeconds()}&printer_error={(receiptStatus <= 0 ? "true" : "false")}";
                         Logs(json);
                         // API returns null on any HTTP or parse failure, so this retries once a
-                        // second with no limit until the service accepts the call. Thread.Sleep
-                        // blocks the calling thread for the whole wait.
-                        while (await API($"setOrderReceipt", json, HttpMethod.Post, false) == null)
+                        // second while printing runs, without holding the calling thread.
+                        while (await API($"setOrderReceipt", json, HttpMethod.Post, false) == null && MainForm.printReceiptTimer != null)
                         {
-                            Thread.Sleep(1000);
+                            await Task.Delay(1000);
                         }
                         break;
                 }

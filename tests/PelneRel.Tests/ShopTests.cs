@@ -70,7 +70,7 @@ namespace PelneRel.Tests
             var receipt = (await Functions.GetNewReceipts()).Single();
 
             Assert.Equal(("401", "SH/401/2026"), (receipt.IdParagonu, receipt.NumerParagonu));
-            Assert.Equal(3990, receipt.Products.Single().Price_brutto);
+            Assert.Equal((3990, 1.5m), (receipt.Products.Single().Price_brutto, receipt.Products.Single().Quantity));
         }
 
         [Theory]
@@ -83,6 +83,35 @@ namespace PelneRel.Tests
             await Functions.SetReceipt(new Receipt { IdParagonu = "101", NumerParagonu = "00077" }, 1);
 
             Assert.Contains("Sellasist receipt 101: " + report, server.Output);
+        }
+
+        [Theory]
+        [InlineData(ApplicationType.Sellasist, "101")]
+        [InlineData(ApplicationType.Apilo, "301")]
+        [InlineData(ApplicationType.Shoper, "401")]
+        public async Task A_refused_report_is_sent_again_while_printing_runs_and_given_up_once_it_stops(ApplicationType type, string id)
+        {
+            await server.Settings(type);
+            var token = UserSettings.CurrentSettings.TokenAPI;
+            UserSettings.CurrentSettings.TokenAPI = "revoked";
+            MainForm.printReceiptTimer = new Timer();
+            try
+            {
+                var reporting = Functions.SetReceipt(new Receipt { IdParagonu = id, NumerParagonu = "7" }, 1);
+                await Task.Delay(1500);
+                UserSettings.CurrentSettings.TokenAPI = token;
+                await reporting;
+                Assert.Contains($"receipt {id}: ", server.Output);
+
+                UserSettings.CurrentSettings.TokenAPI = "revoked";
+                MainForm.printReceiptTimer = null;
+                reporting = Functions.SetReceipt(new Receipt { IdParagonu = id, NumerParagonu = "8" }, 1);
+                Assert.Same(reporting, await Task.WhenAny(reporting, Task.Delay(5000)));
+            }
+            finally
+            {
+                MainForm.printReceiptTimer = null;
+            }
         }
 
         [Fact]
@@ -118,6 +147,26 @@ namespace PelneRel.Tests
                 Assert.True(stored.AccessTokenExpireAt > DateTime.Now.AddDays(20));
                 Assert.Equal(server.Url, Ui.Field<TextBox>(form, "tApiBaseUrl").Text);
                 Assert.NotNull(await Functions.API("", null, HttpMethod.Get, true));
+            });
+        }
+
+        [Fact]
+        public void Apilo_login_at_an_address_without_a_scheme_warns_instead_of_failing()
+        {
+            Ui.Run(async () =>
+            {
+                await server.Settings(ApplicationType.Apilo);
+                var form = await Ui.ShownMainForm();
+                Ui.Field<TextBox>(form, "tClientId").Text = "7";
+                Ui.Field<TextBox>(form, "tClientSecret").Text = "apilo-secret";
+                Ui.Field<TextBox>(form, "tAuthCode").Text = "apilo-code";
+                Ui.Field<TextBox>(form, "tApiUrlOauth").Text = server.Url.Substring("http://".Length);
+
+                Ui.Call(form, "bOauthLogin_Click");
+                await Ui.Until(() => Ui.Messages.Count > 0);
+
+                Assert.StartsWith("Błąd przy logowaniu", Ui.Messages.Single());
+                Assert.Equal("apilo-access", UserSettings.CurrentSettings.TokenAPI);
             });
         }
 
