@@ -51,8 +51,8 @@ namespace PelneRel
         private void FunctionOCX(bool uninstall = false)
         {
             string cmd = uninstall ? "/u /s " : "/s ";
-            Process.Start("regsvr32", cmd + string.Format("\"{0}\\{1}\"", Path.GetDirectoryName(Context.Parameters["assemblypath"]), "PosnetLib.ocx"));
-            Process.Start("regsvr32", cmd + string.Format("\"{0}\\{1}\"", Path.GetDirectoryName(Context.Parameters["assemblypath"]), "ThermalLib.ocx"));
+            Process.Start("regsvr32", cmd + string.Format("\"{0}\\{1}\"", Path.GetDirectoryName(Context.Parameters["assemblypath"]), "PosnetLib.ocx"))?.Dispose();
+            Process.Start("regsvr32", cmd + string.Format("\"{0}\\{1}\"", Path.GetDirectoryName(Context.Parameters["assemblypath"]), "ThermalLib.ocx"))?.Dispose();
         }
 
         public override void Rollback(System.Collections.IDictionary savedState)

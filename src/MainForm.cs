@@ -283,9 +283,9 @@ namespace PelneRel
             cbAppType.SelectedIndexChanged += cbAppType_SelectedIndexChanged;
             cbAppType.SelectedItem = UserSettings.CurrentSettings.ApplicationType;
 
-            // Without a stored key or token the settings stay disabled until the user checks them
-            // by hand.
-            if (string.IsNullOrEmpty(UserSettings.CurrentSettings?.LicenseKey))
+            // Without a stored key (Shoper needs none) or token the settings stay disabled until
+            // the user checks them by hand.
+            if (UserSettings.CurrentSettings.ApplicationType != ApplicationType.Shoper && string.IsNullOrEmpty(UserSettings.CurrentSettings?.LicenseKey))
             {
                 return;
             }
@@ -720,6 +720,7 @@ namespace PelneRel
                 tToken.Enabled = true;
                 tApiBaseUrl.Enabled = true;
                 gbAllSettings.Enabled = true;
+                cbAppType.Enabled = true;
                 bStart.Text = "Uruchom";
                 return;
             }
@@ -737,7 +738,9 @@ namespace PelneRel
                 System.Windows.Forms.MessageBox.Show("Połączenie nie powiodło się!", "Test połączenia",
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 tToken.Enabled = true;
+                tApiBaseUrl.Enabled = true;
                 gbAllSettings.Enabled = true;
+                cbAppType.Enabled = true;
                 bStart.Text = "Uruchom";
                 return;
             }
@@ -972,29 +975,37 @@ namespace PelneRel
             string encodedAuth = Convert.ToBase64String(Encoding.ASCII.GetBytes(auth));
             var url = tApiUrlOauth.Text;
 
-            var client = new HttpClient();
+            using var client = new HttpClient();
             if (url.EndsWith("/"))
             {
                 url = url.Substring(0, url.Length - 1);
             }
 
             url += "/rest/auth/token/";
-            client.BaseAddress = new Uri(url);
-            var request = new HttpRequestMessage(HttpMethod.Post, "");
+            using var request = new HttpRequestMessage(HttpMethod.Post, "");
 
             request.Headers.Add("accept", "application/json");
             request.Headers.Add("Authorization", "Basic " + encodedAuth);
             var content = new StringContent("{\r\n  \"grantType\": \"authorization_code\",\r\n  \"token\": \"" +
                                             tAuthCode.Text + "\",\r\n  \"developerId\": \"\"\r\n}");
             request.Content = content;
-            var response = await client.SendAsync(request);
-            var resultString = await response.Content.ReadAsStringAsync();
-
-            // On failure the response body goes to the log and nothing stored is changed.
-            if (!response.IsSuccessStatusCode)
+            string resultString;
+            // On failure (a refused code, a malformed address or a shop that cannot be reached)
+            // the reason goes to the log and nothing stored is changed.
+            try
+            {
+                client.BaseAddress = new Uri(url);
+                using var response = await client.SendAsync(request);
+                resultString = await response.Content.ReadAsStringAsync();
+                if (!response.IsSuccessStatusCode)
+                {
+                    throw new HttpRequestException(resultString);
+                }
+            }
+            catch (Exception ex)
             {
                 MessageBox.Show("Błąd przy logowaniu. Stwórz nową aplikcję w Apilo i spróbuj ponownie!");
-                Functions.Logs(resultString);
+                Functions.Logs(ex.Message);
                 return;
             }
 
@@ -1035,7 +1046,7 @@ namespace PelneRel
             string encodedAuth = Convert.ToBase64String(Encoding.ASCII.GetBytes(auth));
             var url = UserSettings.CurrentSettings.ApiBaseUrl;
 
-            var client = new HttpClient();
+            using var client = new HttpClient();
             if (url.EndsWith("/"))
             {
                 url = url.Substring(0, url.Length - 1);
@@ -1043,14 +1054,14 @@ namespace PelneRel
 
             url += "/rest/auth/token/";
             client.BaseAddress = new Uri(url);
-            var request = new HttpRequestMessage(HttpMethod.Post, "");
+            using var request = new HttpRequestMessage(HttpMethod.Post, "");
 
             request.Headers.Add("accept", "application/json");
             request.Headers.Add("Authorization", "Basic " + encodedAuth);
             var content = new StringContent("{\r\n  \"grantType\": \"refresh_token\",\r\n  \"token\": \"" +
                                             apiloToken.RefreshToken + "\",\r\n  \"developerId\": \"\"\r\n}");
             request.Content = content;
-            var response = await client.SendAsync(request);
+            using var response = await client.SendAsync(request);
             var resultString = await response.Content.ReadAsStringAsync();
 
             if (!response.IsSuccessStatusCode)
@@ -1072,7 +1083,7 @@ namespace PelneRel
             tokens.ClientId = apiloToken.ClientId;
             tokens.ClientSecret = apiloToken.ClientSecret;
             await SqliteDB.InsertData(tokens);
-            tApiBaseUrl.Text = tApiUrlOauth.Text;
+            tApiBaseUrl.Text = UserSettings.CurrentSettings.ApiBaseUrl;
             tToken.Text = tokens.AccessToken;
 
             // Only the access token changes in the settings. ApiBaseUrl is left as it was.

@@ -298,6 +298,13 @@ namespace PelneRel
                         CurrentSettings = (await SqliteDB.ReadData<UserSettings>()).FirstOrDefault();
                     }
                 }
+
+                // Any other failure, such as a locked or unreadable file, that left no settings is
+                // passed on rather than leaving CurrentSettings empty.
+                if (CurrentSettings == null)
+                {
+                    throw;
+                }
             }
         }
 

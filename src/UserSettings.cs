@@ -262,6 +262,13 @@ namespace PelneRel
 
                     }
                 }
+
+                // Any other failure, such as a locked or unreadable file, that left no settings is
+                // passed on rather than leaving CurrentSettings empty.
+                if (CurrentSettings == null)
+                {
+                    throw;
+                }
             }
         }
 

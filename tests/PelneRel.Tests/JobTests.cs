@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using PelneRel.Api.License;
@@ -110,6 +111,45 @@ namespace PelneRel.Tests
                 await Ui.Until(() => list.Items.Count == 2);
                 Assert.Equal("second entry", list.Items[0].SubItems[1].Text);
             });
+        }
+
+        [Fact]
+        public async Task A_log_entry_that_cannot_be_stored_does_not_escape_to_the_program()
+        {
+            await Env.FreshSettings(s => s.Logi = 1);
+            await SqliteDB.ExecuteSql("DROP TABLE Logs");
+            var caller = new CallerContext();
+            var previous = SynchronizationContext.Current;
+
+            SynchronizationContext.SetSynchronizationContext(caller);
+            Functions.Logs("lost entry");
+            SynchronizationContext.SetSynchronizationContext(previous);
+
+            Assert.True(caller.Done.Wait(5000));
+            Assert.Null(caller.Error);
+        }
+
+        /// <summary>
+        /// The context an async void method hands its exception to; tells when the method is done.
+        /// </summary>
+        private sealed class CallerContext : SynchronizationContext
+        {
+            public readonly ManualResetEventSlim Done = new ManualResetEventSlim();
+            public Exception Error;
+
+            public override void Post(SendOrPostCallback callback, object state)
+            {
+                try
+                {
+                    callback(state);
+                }
+                catch (Exception e)
+                {
+                    Error = e;
+                }
+            }
+
+            public override void OperationCompleted() => Done.Set();
         }
 
         [Fact]

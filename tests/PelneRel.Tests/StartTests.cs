@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -28,6 +30,34 @@ namespace PelneRel.Tests
                 Assert.Equal("https://shop.test", Ui.Field<TextBox>(form, "tApiBaseUrl").Text);
                 Assert.Equal(ApplicationType.Apilo, Ui.Field<ComboBox>(form, "cbAppType").SelectedItem);
             });
+        }
+
+        [Fact]
+        public void Shown_main_window_checks_a_stored_Shoper_token_without_a_licence_key_and_unlocks_the_settings()
+        {
+            using (var server = new ShopServer())
+            {
+                Ui.Run(async () =>
+                {
+                    await server.Settings(ApplicationType.Shoper);
+
+                    var form = await Ui.ShownMainForm();
+
+                    await Ui.Until(() => Ui.Field<GroupBox>(form, "gbAllSettings").Enabled);
+                    Assert.Equal("Zmień token", Ui.Field<Button>(form, "bCheckToken").Text);
+                });
+            }
+        }
+
+        [Fact]
+        public async Task Settings_that_cannot_be_read_fail_the_read_instead_of_leaving_no_settings()
+        {
+            Env.DeleteDb();
+            File.WriteAllText(Env.DbFile, "not a database");
+            UserSettings.CurrentSettings = null;
+
+            await Assert.ThrowsAnyAsync<Exception>(UserSettings.ReadFromDatabase);
+            Env.DeleteDb();
         }
 
         [Fact]

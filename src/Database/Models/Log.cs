@@ -18,7 +18,15 @@ namespace PelneRel.Database.Models
             if (UserSettings.CurrentSettings.Logi != 0)
             {
                 //log do BD
-                await SqliteDB.InsertData(new Log { Info = message, When = DateTime.Now });
+                try
+                {
+                    await SqliteDB.InsertData(new Log { Info = message, When = DateTime.Now });
+                }
+                catch (Exception)
+                {
+                    // A log entry that cannot be stored (locked or missing database) is dropped;
+                    // an exception here would end the program, as nothing awaits this method.
+                }
             }
         }
 
