@@ -46,6 +46,7 @@ namespace PelneRel.Tests
             Assert.Single(receipts[0].Products);
             Assert.Equal(firstPrice, receipts[0].Products[0].Price_brutto);
             Assert.Equal("1234563218", receipts[1].NIP);
+            await Ui.Until(() => server.Output.Contains($"Sellasist receipt {suspended}: "));
             Assert.Matches($"Sellasist receipt {suspended}: .*\"print_suspended\": 1.*Zła waluta", server.Output);
             Assert.Equal(2, (await Functions.GetNewReceipts()).Count);
         }
@@ -82,6 +83,7 @@ namespace PelneRel.Tests
 
             await Functions.SetReceipt(new Receipt { IdParagonu = "101", NumerParagonu = "00077" }, 1);
 
+            await Ui.Until(() => server.Output.Contains("Sellasist receipt 101: "));
             Assert.Contains("Sellasist receipt 101: " + report, server.Output);
         }
 
@@ -101,6 +103,7 @@ namespace PelneRel.Tests
                 await Task.Delay(1500);
                 UserSettings.CurrentSettings.TokenAPI = token;
                 await reporting;
+                await Ui.Until(() => server.Output.Contains($"receipt {id}: "));
                 Assert.Contains($"receipt {id}: ", server.Output);
 
                 UserSettings.CurrentSettings.TokenAPI = "revoked";
@@ -122,6 +125,7 @@ namespace PelneRel.Tests
             await Functions.SetReceipt(new Receipt { IdParagonu = "-301", NumerParagonu = "5" }, 1);
             await Functions.SetReceipt(new Receipt { IdParagonu = "302", NumerParagonu = "", Error = "Brak papieru" }, 0);
 
+            await Ui.Until(() => server.Output.Contains("Apilo receipt 302: "));
             Assert.DoesNotContain("receipt -301", server.Output);
             Assert.Contains("Apilo receipt 302: {\"idExternal\": 302, \"number\": \"\", \"status\": 4, \"type\": 1, \"preferences\": {\"message\": \"Brak papieru\"}}", server.Output);
         }
@@ -188,6 +192,7 @@ namespace PelneRel.Tests
 
                 Assert.NotEqual("apilo-access", (await SqliteDB.GetTokensByAppType(ApplicationType.Apilo)).Single().AccessToken);
                 Assert.Equal("Paragony Apilo", ((dynamic)Ui.Field<ComboBox>(form, "cbReciptSeries").SelectedItem).Value);
+                await Ui.Until(() => server.Output.Contains("refresh_token exchanged"));
                 Assert.Contains("refresh_token exchanged", server.Output);
             });
         }
