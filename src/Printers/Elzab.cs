@@ -227,10 +227,10 @@ namespace PelneRel.Printers
         /// <summary>
         /// Metoda obsługująca drukowanie przekazanych produktów
         /// </summary>
-        /// <param name="_products"></param>
-        /// <param name="_settings"></param>
+        /// <param name="products"></param>
+        /// <param name="receipt"></param>
         /// <returns>(1, "paragon_nr/dzien_nr") lub rzuca wyjątek</returns>
-        public (int ret, string id) PrintReceipt(List<Product> _products, Receipt _settings)
+        public (int ret, string id) PrintReceipt(List<Product> products, Receipt receipt)
         {
             try
             {
@@ -245,9 +245,9 @@ namespace PelneRel.Printers
                 }
 
                 // Buyer tax number is sent before ReceiptBegin so it lands on this receipt.
-                if (_settings.NIP != null)
+                if (receipt.NIP != null)
                 {
-                    pReceiptPurchaserNIP(_settings.NIP);
+                    pReceiptPurchaserNIP(receipt.NIP);
                 }
 
                 // Nonzero result means the receipt could not be opened; the method then returns
@@ -260,7 +260,7 @@ namespace PelneRel.Printers
                     decimal rebateTotal = 0;
                     int linesremain;
 
-                    foreach (Product p in _products)
+                    foreach (Product p in products)
                     {
                         // Names are cut to the configured length first, so the tax letter logic
                         // below works on at most ProductLength characters.
@@ -316,9 +316,9 @@ namespace PelneRel.Printers
 
                     // Receipt number is limited to 32 characters before it is used in footer lines
                     // and error messages.
-                    if (_settings.NumerParagonu.Length > 32)
+                    if (receipt.NumerParagonu.Length > 32)
                     {
-                        _settings.NumerParagonu = _settings.NumerParagonu.Substring(0, 32);
+                        receipt.NumerParagonu = receipt.NumerParagonu.Substring(0, 32);
                     }
                     // Footer layout: 1 writes the order number to line 17, 2 the receipt number to
                     // line 12, 3 the order number to line 12, 4 the order number to both; other
@@ -328,41 +328,41 @@ namespace PelneRel.Printers
                         case 1:
                             unsafe
                             {
-                                ret = pFillLines(17, _settings.NrZamowienia, &linesremain);
+                                ret = pFillLines(17, receipt.NrZamowienia, &linesremain);
                             }
                             break;
                         case 2:
                             unsafe
                             {
-                                ret = pFillLines(12, _settings.NumerParagonu, &linesremain);
+                                ret = pFillLines(12, receipt.NumerParagonu, &linesremain);
                             }
                             break;
                         case 3:
                             unsafe
                             {
-                                ret = pFillLines(12, _settings.NrZamowienia, &linesremain);
+                                ret = pFillLines(12, receipt.NrZamowienia, &linesremain);
                             }
                             break;
                         case 4:
                             unsafe
                             {
-                                ret = pFillLines(17, _settings.NrZamowienia, &linesremain);
+                                ret = pFillLines(17, receipt.NrZamowienia, &linesremain);
                             }
                             unsafe
                             {
-                                ret = pFillLines(12, _settings.NrZamowienia, &linesremain);
+                                ret = pFillLines(12, receipt.NrZamowienia, &linesremain);
                             }
                             break;
                     }
 
                     // Payment method text is limited to 22 characters for footer line 2.
-                    if (_settings.MetodaPlatnosci.Length > 22)
+                    if (receipt.MetodaPlatnosci.Length > 22)
                     {
-                        _settings.MetodaPlatnosci = _settings.MetodaPlatnosci.Substring(0, 22);
+                        receipt.MetodaPlatnosci = receipt.MetodaPlatnosci.Substring(0, 22);
                     }
                     unsafe
                     {
-                        ret = pFillLines(2, _settings.MetodaPlatnosci, &linesremain);
+                        ret = pFillLines(2, receipt.MetodaPlatnosci, &linesremain);
                     }
                     // The discount is applied only when it is smaller than the sold total;
                     // otherwise the receipt ends without any discount.
@@ -373,7 +373,7 @@ namespace PelneRel.Printers
                         this.ConnectionNumber = ret = ReceiptEndEx(Convert.ToInt32(rebateTotal), 1);
                         if (ret != 0)
                         {
-                            throw new Exception("Błąd zakończenia: " + _settings.NumerParagonu + " (" + _settings.NrZamowienia + ")");
+                            throw new Exception("Błąd zakończenia: " + receipt.NumerParagonu + " (" + receipt.NrZamowienia + ")");
                         }
                     }
                     else
@@ -381,7 +381,7 @@ namespace PelneRel.Printers
                         this.ConnectionNumber = ret = ReceiptEnd(0);
                         if (ret != 0)
                         {
-                            throw new Exception("Błąd zakończenia: " + _settings.NumerParagonu + " (" + _settings.NrZamowienia + ")");
+                            throw new Exception("Błąd zakończenia: " + receipt.NumerParagonu + " (" + receipt.NrZamowienia + ")");
                         }
                     }
                     // Read after closing so the number is that of the receipt just printed, padded

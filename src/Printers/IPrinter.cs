@@ -8,5 +8,5 @@ public interface IPrinter
 {
     bool Connect();
     void Disconnect();
-    (int ret, string id) PrintReceipt(List<Product> _products, Receipt _settings);
+    (int ret, string id) PrintReceipt(List<Product> products, Receipt receipt);
 }

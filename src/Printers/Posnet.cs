@@ -159,10 +159,10 @@ namespace PelneRel.Printers
         /// <summary>
         /// Metoda obsługująca drukowanie przekazanych produktów
         /// </summary>
-        /// <param name="_products"></param>
-        /// <param name="_settings"></param>
+        /// <param name="products"></param>
+        /// <param name="receipt"></param>
         /// <returns>(1, numer unikatowy paragonu) lub rzuca wyjątek</returns>
-        public (int ret, string id) PrintReceipt(List<Product> _products, Receipt _settings)
+        public (int ret, string id) PrintReceipt(List<Product> products, Receipt receipt)
         {
             try
             {
@@ -170,7 +170,7 @@ namespace PelneRel.Printers
                 // First pass checks every sold item against the printer's article database before
                 // opening a transaction, so a blocked article stops the receipt before anything is
                 // printed.
-                foreach (Product p in _products)
+                foreach (Product p in products)
                 {
                     if (p.Price_brutto > 0)
                     {
@@ -217,14 +217,14 @@ namespace PelneRel.Printers
                 {
                     // Thrown before trinit, so the prncancel in the catch has no open transaction
                     // to cancel.
-                    throw new Exception(_settings.NumerParagonu + " (" + _settings.NrZamowienia + ") przerwano wydruk!");
+                    throw new Exception(receipt.NumerParagonu + " (" + receipt.NrZamowienia + ") przerwano wydruk!");
                 }
                 var start = Frame("trinit", "bm0"); // standard /bm0/, farmer /bm1/
                 if (start != null)
                 {
                     decimal comalTotal = 0;
                     decimal rebateTotal = 0;
-                    foreach (Product p in _products)
+                    foreach (Product p in products)
                     {
                         // Names were already shortened in the first pass; this only affects lines
                         // that pass skipped.
@@ -262,11 +262,11 @@ namespace PelneRel.Printers
                         }
                     }
 
-                    if (_settings.NIP != null)
+                    if (receipt.NIP != null)
                     {
-                        if (Frame("trnipset", "ni" + _settings.NIP) == null)
+                        if (Frame("trnipset", "ni" + receipt.NIP) == null)
                         {
-                            throw new Exception("Błąd NIP: " + _settings.NumerParagonu + "(" + _settings.NrZamowienia + ")");
+                            throw new Exception("Błąd NIP: " + receipt.NumerParagonu + "(" + receipt.NrZamowienia + ")");
                         }
                     }
 
@@ -278,50 +278,50 @@ namespace PelneRel.Printers
                         // hundredth, so the payment total below subtracts the same amount.
                         if (Frame("trdiscntsubtot", "rd1\trw" + ((int)rebateTotal).ToString()) == null)
                         {
-                            throw new Exception("Błąd rabatu: " + _settings.NumerParagonu + "(" + _settings.NrZamowienia + ")");
+                            throw new Exception("Błąd rabatu: " + receipt.NumerParagonu + "(" + receipt.NrZamowienia + ")");
                         }
                     }
 
-                    if (Frame("ftrcfg", GetFooter(_settings)) == null)
+                    if (Frame("ftrcfg", GetFooter(receipt)) == null)
                     {
-                        throw new Exception("Błąd stopki: " + _settings.NumerParagonu + " (" + _settings.NrZamowienia + ")");
+                        throw new Exception("Błąd stopki: " + receipt.NumerParagonu + " (" + receipt.NrZamowienia + ")");
                     }
 
                     // Payment method is limited to 25 characters before it is matched and sent as
                     // a name.
-                    if (_settings.MetodaPlatnosci.Length > 25)
+                    if (receipt.MetodaPlatnosci.Length > 25)
                     {
-                        _settings.MetodaPlatnosci = _settings.MetodaPlatnosci.Substring(0, 25);
+                        receipt.MetodaPlatnosci = receipt.MetodaPlatnosci.Substring(0, 25);
                     }
                     var total = comalTotal - rebateTotal;
                     string payment;
                     // Matching is by substring under the current culture: any text containing
                     // "gotówka" is cash, "karta" card, everything else goes as a named other
                     // payment with the text attached.
-                    if (_settings.MetodaPlatnosci.IndexOf("gotówka", 0, StringComparison.CurrentCultureIgnoreCase) != -1)
+                    if (receipt.MetodaPlatnosci.IndexOf("gotówka", 0, StringComparison.CurrentCultureIgnoreCase) != -1)
                     {
                         // Format "{0:0}" rounds to a whole number of hundredths with no separator.
                         payment = "ty0\twa" + string.Format("{0:0}", total);
                     }
-                    else if(_settings.MetodaPlatnosci.IndexOf("karta", 0, StringComparison.CurrentCultureIgnoreCase) != -1)
+                    else if(receipt.MetodaPlatnosci.IndexOf("karta", 0, StringComparison.CurrentCultureIgnoreCase) != -1)
                     {
                         payment = "ty2\twa" + string.Format("{0:0}", total);
                     }
                     else
                     {
-                        payment = "ty6\twa" + string.Format("{0:0}", total)+"\tna"+ _settings.MetodaPlatnosci;
+                        payment = "ty6\twa" + string.Format("{0:0}", total)+"\tna"+ receipt.MetodaPlatnosci;
                     }
 
                     if (Frame("trpayment", payment) == null)
                     {
-                        throw new Exception("Błąd podsumy: " + _settings.NumerParagonu + " (" + _settings.NrZamowienia + ")");
+                        throw new Exception("Błąd podsumy: " + receipt.NumerParagonu + " (" + receipt.NrZamowienia + ")");
                     }
 
                     // Payment and end both carry the same total, so the receipt is settled in one
                     // payment.
                     if (Frame("trend", "fe0\tto" + string.Format("{0:0}", total) + "\tfp" + string.Format("{0:0}", total)) == null)
                     {
-                        throw new Exception("Błąd zakończenia: " + _settings.NumerParagonu + " (" + _settings.NrZamowienia + ")");
+                        throw new Exception("Błąd zakończenia: " + receipt.NumerParagonu + " (" + receipt.NrZamowienia + ")");
                     }
 
                     Frame("trftrend", ""); // /trftrend/ formal begin of the non-fiscal printout (after fiscal one). Strange but looks that without this transaction the terminal is inactive (without red light), but printet answer contains that /trftrend/ is redundant. 
@@ -358,9 +358,9 @@ namespace PelneRel.Printers
         /// <summary>
         /// Metoda tworzy tekst stopki
         /// </summary>
-        /// <param name="_settings"></param>
+        /// <param name="receipt"></param>
         /// <returns></returns>
-        public static string GetFooter(Receipt _settings)
+        public static string GetFooter(Receipt receipt)
         {
             var footer = "";
             if (CurrentSettings.NazwaKasjera.Length > 0)
@@ -392,29 +392,29 @@ namespace PelneRel.Printers
 
             // Both numbers are shortened on the receipt object itself, so later messages show the
             // shortened text.
-            if (_settings.NrZamowienia.Length > 30)
+            if (receipt.NrZamowienia.Length > 30)
             {
-                _settings.NrZamowienia = _settings.NrZamowienia.Substring(0, 30);
+                receipt.NrZamowienia = receipt.NrZamowienia.Substring(0, 30);
             }
-            if (_settings.NumerParagonu.Length > 30)
+            if (receipt.NumerParagonu.Length > 30)
             {
-                _settings.NumerParagonu = _settings.NumerParagonu.Substring(0, 30);
+                receipt.NumerParagonu = receipt.NumerParagonu.Substring(0, 30);
             }
             // Same meaning of layout values as in the other printer: bc for order number, sn for
             // receipt or order number, 4 both; other values add nothing after a trailing tab.
             switch (CurrentSettings.Stopka)
             {
                 case 1:
-                    footer += "bc" + _settings.NrZamowienia;
+                    footer += "bc" + receipt.NrZamowienia;
                     break;
                 case 2:
-                    footer += "sn" + _settings.NumerParagonu;
+                    footer += "sn" + receipt.NumerParagonu;
                     break;
                 case 3:
-                    footer += "sn" + _settings.NrZamowienia;
+                    footer += "sn" + receipt.NrZamowienia;
                     break;
                 case 4:
-                    footer += "sn" + _settings.NumerParagonu+"\tbc" + _settings.NrZamowienia;
+                    footer += "sn" + receipt.NumerParagonu+"\tbc" + receipt.NrZamowienia;
                     break;
             }
             return footer;

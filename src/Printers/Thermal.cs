@@ -89,54 +89,54 @@ namespace PelneRel.Printers
 				Functions.Logs("Thermal->Disconnect: " + ex.Message);
 			}
 		}
-		public string GetFooter(Receipt _settings)
+		public string GetFooter(Receipt receipt)
 		{
 			string stopkaText = "";
 
-			if(_settings.NrZamowienia.Length > 30)
-				_settings.NrZamowienia = _settings.NrZamowienia.Substring(0, 30);
-			if (_settings.NumerParagonu.Length > 30)
-				_settings.NumerParagonu = _settings.NumerParagonu.Substring(0, 30);
+			if(receipt.NrZamowienia.Length > 30)
+				receipt.NrZamowienia = receipt.NrZamowienia.Substring(0, 30);
+			if (receipt.NumerParagonu.Length > 30)
+				receipt.NumerParagonu = receipt.NumerParagonu.Substring(0, 30);
 
 			if (UserSettings.CurrentSettings.Protocol.Equals("Novitus"))
 				switch (UserSettings.CurrentSettings.Stopka)
 				{
 					case 1:
-						stopkaText += '#' + _settings.NrZamowienia;
+						stopkaText += '#' + receipt.NrZamowienia;
 						break;
 					case 2:
-						stopkaText += _settings.NumerParagonu;
+						stopkaText += receipt.NumerParagonu;
 						break;
 					case 3:
-						stopkaText += _settings.NrZamowienia;
+						stopkaText += receipt.NrZamowienia;
 						break;
 				}
 			else
 				switch (UserSettings.CurrentSettings.Stopka)
 				{
 					case 1:
-						stopkaText += '#' + _settings.NrZamowienia + '#';
+						stopkaText += '#' + receipt.NrZamowienia + '#';
 						break;
 					case 2:
-						stopkaText += _settings.NumerParagonu;
+						stopkaText += receipt.NumerParagonu;
 						break;
 					case 3:
-						stopkaText += _settings.NrZamowienia;
+						stopkaText += receipt.NrZamowienia;
 						break;
 					case 4:
-						stopkaText += '#' + _settings.NrZamowienia + '#' + _settings.NumerParagonu;
+						stopkaText += '#' + receipt.NrZamowienia + '#' + receipt.NumerParagonu;
 						break;
 				}
 
 			return stopkaText;
 		}
-		public (int ret, string id) PrintReceipt(List<Product> _products, Receipt _settings)
+		public (int ret, string id) PrintReceipt(List<Product> products, Receipt receipt)
 		{
 			int result = -1;
 			bool anyLocked = false;
 
 			try {
-				foreach (Product product in _products)
+				foreach (Product product in products)
 				{
 					if (product.Name.Length > UserSettings.CurrentSettings.ProductLength)
 						product.Name = product.Name.Substring(0, UserSettings.CurrentSettings.ProductLength);
@@ -175,17 +175,17 @@ namespace PelneRel.Printers
 				}
 				if (anyLocked)
 				{
-					string messageToShow = $"{_settings.NumerParagonu} ({_settings.NrZamowienia}) przerwano wydruk!";
+					string messageToShow = $"{receipt.NumerParagonu} ({receipt.NrZamowienia}) przerwano wydruk!";
 					throw new Exception(messageToShow);
 				}
 				else {
-					result = lvThermal.LBTRSHDR((short)(_products.FindAll(p => p.Price_brutto > 0).Count), (short)(0), "", "", "");
+					result = lvThermal.LBTRSHDR((short)(products.FindAll(p => p.Price_brutto > 0).Count), (short)(0), "", "", "");
 
 					decimal productsValue = 0;
 					decimal discounted = 0;
 					int i = 1;
 					// pozycje
-					foreach (Product product in _products)
+					foreach (Product product in products)
 					{
 						if (product.Price_brutto > 0)
 						{
@@ -221,22 +221,22 @@ namespace PelneRel.Printers
 						}
 					}
 
-					if (_settings.NIP != null)
+					if (receipt.NIP != null)
 					{
 						if(UserSettings.CurrentSettings.Protocol.Equals("Novitus"))
                         {
-							string wynik5 = Frame("100;1$z"+_settings.NIP+((char)13));
+							string wynik5 = Frame("100;1$z"+receipt.NIP+((char)13));
 							if (wynik5 == null)
 							{
-								throw new Exception("Błąd NIP: " + _settings.NumerParagonu + "(" + _settings.NrZamowienia + ")");
+								throw new Exception("Błąd NIP: " + receipt.NumerParagonu + "(" + receipt.NrZamowienia + ")");
 							}
 						}
                         else
                         {
-							string wynik5 = Frame("1$N" + _settings.NIP+((char)13));
+							string wynik5 = Frame("1$N" + receipt.NIP+((char)13));
 							if (wynik5 == null)
 							{
-								throw new Exception("Błąd NIP: " + _settings.NumerParagonu + "(" + _settings.NrZamowienia + ")");
+								throw new Exception("Błąd NIP: " + receipt.NumerParagonu + "(" + receipt.NrZamowienia + ")");
 							}
 						}
 							
@@ -248,31 +248,31 @@ namespace PelneRel.Printers
 						result = lvThermal.THLAddRab((short)(3), (short)(0), discounted.ToString("0.00").Replace(',', '.'), "");
 						if (result != 0)
 						{
-							throw new Exception("Błąd rabatu: " + _settings.NumerParagonu + "(" + _settings.NrZamowienia + ") = " + result);
+							throw new Exception("Błąd rabatu: " + receipt.NumerParagonu + "(" + receipt.NrZamowienia + ") = " + result);
 						}
 					}
 
 					decimal doZaplaty = productsValue - discounted;
-					if (_settings.MetodaPlatnosci.Length > 16)
+					if (receipt.MetodaPlatnosci.Length > 16)
 					{
-						_settings.MetodaPlatnosci = _settings.MetodaPlatnosci.Substring(0, 16);
+						receipt.MetodaPlatnosci = receipt.MetodaPlatnosci.Substring(0, 16);
 					}
 
-					if (_settings.MetodaPlatnosci.IndexOf("gotówka", 0, StringComparison.CurrentCultureIgnoreCase) != -1)
+					if (receipt.MetodaPlatnosci.IndexOf("gotówka", 0, StringComparison.CurrentCultureIgnoreCase) != -1)
 					{
 						lvThermal.THLAddFormPlat(0, "", doZaplaty.ToString("0.00").Replace(',', '.'));
 					}
-					else if (_settings.MetodaPlatnosci.IndexOf("karta", 0, StringComparison.CurrentCultureIgnoreCase) != -1)
+					else if (receipt.MetodaPlatnosci.IndexOf("karta", 0, StringComparison.CurrentCultureIgnoreCase) != -1)
 					{
 						lvThermal.THLAddFormPlat(1, "", doZaplaty.ToString("0.00").Replace(',', '.'));
 					}
 					else
 					{
-						lvThermal.THLAddFormPlat(4, _settings.MetodaPlatnosci, doZaplaty.ToString("0.00").Replace(',', '.'));
+						lvThermal.THLAddFormPlat(4, receipt.MetodaPlatnosci, doZaplaty.ToString("0.00").Replace(',', '.'));
 					}
 
 					result = lvThermal.LBTRXEND1((short)(1), (short)(0), (short)(0),
-						GetFooter(_settings),										//#0123456789#1234567890#
+						GetFooter(receipt),										//#0123456789#1234567890#
 						productsValue.ToString("0.00").Replace(',', '.'),		   //Kwota zaplacona
 						"",
 						"",
@@ -281,7 +281,7 @@ namespace PelneRel.Printers
 					);
 
 					if(result != 0)
-						throw new Exception("Błąd zakończenia: " + _settings.NumerParagonu +" ("+ _settings.NrZamowienia + ") = " + result);
+						throw new Exception("Błąd zakończenia: " + receipt.NumerParagonu +" ("+ receipt.NrZamowienia + ") = " + result);
 
 					string wynik = Frame("50#s");
 					if (!String.IsNullOrWhiteSpace(wynik))
