@@ -106,9 +106,9 @@ namespace PelneRel
             // "1234563218": 6+10+21+8+15+24+15+12+7 = 118, and 118 % 11 = 8, which matches.
             int sumaIloczynow = nip.Zip(wagi, (cyfra, waga) => (cyfra - '0') * waga).Sum();
             // A remainder of 10 can never equal a single digit, so such numbers always fail.
-            int z89 = sumaIloczynow % 11;
+            int reszta = sumaIloczynow % 11;
 
-            return z89 == nip[9] - '0';
+            return reszta == nip[9] - '0';
         }
 
         public static void Logs(string Message)
@@ -149,11 +149,11 @@ namespace PelneRel
                             if (response == null)
                                 return null;
 
-                            var rozmiar = response["data"];
+                            var items = response["data"];
                             
                             
                             
-                            foreach (JObject item in rozmiar)
+                            foreach (JObject item in items)
                             {
                                 _rec = new Receipt();
                                 int receiptId = (int)item["id"];
@@ -236,8 +236,8 @@ namespace PelneRel
                             if (response == null)
                                 return null;
                             
-                            var rozmiar = response["data"];
-                            foreach (JObject item in rozmiar)
+                            var items = response["data"];
+                            foreach (JObject item in items)
                             {
                                 _rec = new Receipt();
                                 int receiptId = (int)item["id"];
@@ -487,11 +487,11 @@ namespace PelneRel
 
                         // A form-encoded body, not JSON. The date is the current UTC time in Unix
                         // seconds.
-                        string json = $"receipt_id={receipt.IdParagonu}&receipt_nr={receipt.NumerParagonu}&date={DateTimeOffset.UtcNow.ToUnixTimeSeconds()}&printer_error={(receiptStatus <= 0 ? "true" : "false")}";
-                        Logs(json);
+                        string form = $"receipt_id={receipt.IdParagonu}&receipt_nr={receipt.NumerParagonu}&date={DateTimeOffset.UtcNow.ToUnixTimeSeconds()}&printer_error={(receiptStatus <= 0 ? "true" : "false")}";
+                        Logs(form);
                         // API returns null on any HTTP or parse failure, so this retries once a
                         // second while printing runs, without holding the calling thread.
-                        while (await API($"setOrderReceipt", json, HttpMethod.Post, false) == null && MainForm.printReceiptTimer != null)
+                        while (await API($"setOrderReceipt", form, HttpMethod.Post, false) == null && MainForm.printReceiptTimer != null)
                         {
                             await Task.Delay(1000);
                         }
@@ -519,16 +519,16 @@ namespace PelneRel
                 }
 
                 var request = new HttpRequestMessage(httpMethod, _method);
-                string _token_ = UserSettings.CurrentSettings.TokenAPI;
+                string token = UserSettings.CurrentSettings.TokenAPI;
                 if (UserSettings.CurrentSettings.ApplicationType == ApplicationType.Apilo)
                 {
                     request.Headers.Add("accept", "application/json");
-                    _token_ = "Bearer " + _token_;
+                    token = "Bearer " + token;
                 }
 
                 // The header name comes from InitApi, so the client must be initialised for the
                 // current application type before this line.
-                request.Headers.Add(AuthHeaderName, _token_);
+                request.Headers.Add(AuthHeaderName, token);
 
                 if (_urlFormparameters != null)
                 {
@@ -589,14 +589,14 @@ namespace PelneRel
                 }
 
                 var request = new HttpRequestMessage(httpMethod, _method);
-                string _token_ = UserSettings.CurrentSettings.TokenAPI;
+                string token = UserSettings.CurrentSettings.TokenAPI;
                 if (UserSettings.CurrentSettings.ApplicationType == ApplicationType.Apilo)
                 {
                     request.Headers.Add("accept", "application/json");
-                    _token_ = "Bearer " + _token_;
+                    token = "Bearer " + token;
                 }
 
-                request.Headers.Add(AuthHeaderName, _token_);
+                request.Headers.Add(AuthHeaderName, token);
 
                 if (_urlFormparameters != null)
                 {

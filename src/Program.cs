@@ -140,11 +140,11 @@ namespace PelneRel
 					fp += InstanceName;
 				// Encoding.Default is the system ANSI code page, so the bytes hashed for a given
 				// path depend on that setting.
-				byte[] test = md.ComputeHash(Encoding.Default.GetBytes(fp));
+				byte[] hash = md.ComputeHash(Encoding.Default.GetBytes(fp));
 
 				// MD5 yields exactly the 16 bytes the Guid constructor requires. The result reads
 				// like "{XXXXXXXX-XXXX-XXXX-XXXX-XXXXXXXXXXXX}".
-				return "{" + new System.Guid(test).ToString().ToUpper() + "}";
+				return "{" + new System.Guid(hash).ToString().ToUpper() + "}";
 			}
 
 		}

@@ -256,7 +256,7 @@ namespace PelneRel.Printers
                 int ret;
                 if (this.ConnectionNumber == 0)
                 {
-                    decimal comalTotal = 0;
+                    decimal productsTotal = 0;
                     decimal rebateTotal = 0;
                     int linesremain;
 
@@ -305,7 +305,7 @@ namespace PelneRel.Printers
                             }
                             // Gross value of sold lines, used only to decide whether the discount
                             // fits.
-                            comalTotal += (p.Quantity * p.Price_brutto);
+                            productsTotal += (p.Quantity * p.Price_brutto);
                         }
                         else if (p.Price_brutto < 0)
                         {
@@ -366,7 +366,7 @@ namespace PelneRel.Printers
                     }
                     // The discount is applied only when it is smaller than the sold total;
                     // otherwise the receipt ends without any discount.
-                    if (rebateTotal > 0 && rebateTotal < comalTotal)
+                    if (rebateTotal > 0 && rebateTotal < productsTotal)
                     {
                         // Type 1 passes the summed negative lines as an amount discount on the
                         // whole receipt.

@@ -222,7 +222,7 @@ namespace PelneRel.Printers
                 var start = Frame("trinit", "bm0"); // standard /bm0/, farmer /bm1/
                 if (start != null)
                 {
-                    decimal comalTotal = 0;
+                    decimal productsTotal = 0;
                     decimal rebateTotal = 0;
                     foreach (Product p in products)
                     {
@@ -251,10 +251,10 @@ namespace PelneRel.Printers
                             {
                                 throw new Exception("Błąd pozycji: 'na" + p.Name + "\til" + p.Quantity.ToString() + "\tvt" + GetPTU(p.Tax_rate) + "\tpr" + p.Price_brutto.ToString() + "'");
                             }
-                            comalTotal += (p.Quantity * p.Price_brutto);
+                            productsTotal += (p.Quantity * p.Price_brutto);
                             // Keeps the running total equal to what the printer charges after the
                             // line discount, so payment and end amounts match.
-                            comalTotal -= Math.Round(rebateItemTotal*100);
+                            productsTotal -= Math.Round(rebateItemTotal*100);
                         }
                         else if (p.Price_brutto < 0)
                         {
@@ -272,7 +272,7 @@ namespace PelneRel.Printers
 
                     // A receipt-level discount is only sent when it is smaller than the net total;
                     // otherwise it is ignored and the payment total still subtracts it.
-                    if (rebateTotal > 0 && rebateTotal < comalTotal)
+                    if (rebateTotal > 0 && rebateTotal < productsTotal)
                     {
                         // Discount value is the sum of the negative lines, each rounded to a whole
                         // hundredth, so the payment total below subtracts the same amount.
@@ -293,7 +293,7 @@ namespace PelneRel.Printers
                     {
                         receipt.MetodaPlatnosci = receipt.MetodaPlatnosci.Substring(0, 25);
                     }
-                    var total = comalTotal - rebateTotal;
+                    var total = productsTotal - rebateTotal;
                     string payment;
                     // Matching is by substring under the current culture: any text containing
                     // "gotówka" is cash, "karta" card, everything else goes as a named other

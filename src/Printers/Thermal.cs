@@ -225,16 +225,16 @@ namespace PelneRel.Printers
 					{
 						if(UserSettings.CurrentSettings.Protocol.Equals("Novitus"))
                         {
-							string wynik5 = Frame("100;1$z"+receipt.NIP+((char)13));
-							if (wynik5 == null)
+							string wynikNip = Frame("100;1$z"+receipt.NIP+((char)13));
+							if (wynikNip == null)
 							{
 								throw new Exception("Błąd NIP: " + receipt.NumerParagonu + "(" + receipt.NrZamowienia + ")");
 							}
 						}
                         else
                         {
-							string wynik5 = Frame("1$N" + receipt.NIP+((char)13));
-							if (wynik5 == null)
+							string wynikNip = Frame("1$N" + receipt.NIP+((char)13));
+							if (wynikNip == null)
 							{
 								throw new Exception("Błąd NIP: " + receipt.NumerParagonu + "(" + receipt.NrZamowienia + ")");
 							}
@@ -290,9 +290,9 @@ namespace PelneRel.Printers
 
 						int move = (wynik.IndexOf("#X") + 2);
 						int znakow = wynik.IndexOf(@"/") - move;
-						string drugaczesc = wynik.Substring(move, znakow);
+						string numerParagonu = wynik.Substring(move, znakow);
 
-						return (1, drugaczesc);
+						return (1, numerParagonu);
 					}
 
 					return (0, null);
