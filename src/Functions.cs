@@ -63,8 +63,7 @@ namespace PelneRel
 
             if (url.EndsWith("/"))
             {
-                string _newUrl = url.Substring(0, url.Length - 1);
-                url = _newUrl;
+                url = url.Substring(0, url.Length - 1);
             }
             // An application type not listed here gets no path appended and leaves AuthHeaderName
             // as it was.
@@ -532,14 +531,13 @@ namespace PelneRel
 
                 if (_urlFormparameters != null)
                 {
-                    var _content = new StringContent(_urlFormparameters, encoding: null, "application/x-www-form-urlencoded");
-                    request.Content = _content;
+                    request.Content = new StringContent(_urlFormparameters, encoding: null, "application/x-www-form-urlencoded");
                 }
 
                 // If both bodies are given, the JSON body replaces the form body.
                 if (!string.IsNullOrEmpty(jsonContent))
                 {
-                    request.Content = new StringContent(jsonContent.ToString(), Encoding.UTF8, "application/json");
+                    request.Content = new StringContent(jsonContent, Encoding.UTF8, "application/json");
                 }
 
                 var response = await client.SendAsync(request);
@@ -600,13 +598,12 @@ namespace PelneRel
 
                 if (_urlFormparameters != null)
                 {
-                    var _content = new StringContent(_urlFormparameters, encoding: null, "application/x-www-form-urlencoded");
-                    request.Content = _content;
+                    request.Content = new StringContent(_urlFormparameters, encoding: null, "application/x-www-form-urlencoded");
                 }
 
                 if (!string.IsNullOrEmpty(jsonContent))
                 {
-                    request.Content = new StringContent(jsonContent.ToString(), Encoding.UTF8, "application/json");
+                    request.Content = new StringContent(jsonContent, Encoding.UTF8, "application/json");
                 }
 
                 try

@@ -277,7 +277,7 @@ namespace PelneRel
             // settings and, for Shoper, checks the licence.
             cbAppType.SelectedIndexChanged -= cbAppType_SelectedIndexChanged;
 
-            cbAppType.DataSource = ApplicationType.GetValues(typeof(ApplicationType));
+            cbAppType.DataSource = Enum.GetValues(typeof(ApplicationType));
             // Reattached before SelectedItem is set, so restoring the saved type runs the handler
             // once when the index changes. That sets the licence field visibility for Shoper.
             cbAppType.SelectedIndexChanged += cbAppType_SelectedIndexChanged;
@@ -913,8 +913,7 @@ namespace PelneRel
 
             await UserSettings.SaveToDatabase();
 
-            var isTokenValid = await VerifyToken();
-            if (!isTokenValid)
+            if (!await VerifyToken())
             {
                 return;
             }
@@ -986,9 +985,8 @@ namespace PelneRel
 
             request.Headers.Add("accept", "application/json");
             request.Headers.Add("Authorization", "Basic " + encodedAuth);
-            var content = new StringContent("{\r\n  \"grantType\": \"authorization_code\",\r\n  \"token\": \"" +
-                                            tAuthCode.Text + "\",\r\n  \"developerId\": \"\"\r\n}");
-            request.Content = content;
+            request.Content = new StringContent("{\r\n  \"grantType\": \"authorization_code\",\r\n  \"token\": \"" +
+                                                tAuthCode.Text + "\",\r\n  \"developerId\": \"\"\r\n}");
             string resultString;
             // On failure (a refused code, a malformed address or a shop that cannot be reached)
             // the reason goes to the log and nothing stored is changed.
@@ -1058,9 +1056,8 @@ namespace PelneRel
 
             request.Headers.Add("accept", "application/json");
             request.Headers.Add("Authorization", "Basic " + encodedAuth);
-            var content = new StringContent("{\r\n  \"grantType\": \"refresh_token\",\r\n  \"token\": \"" +
-                                            apiloToken.RefreshToken + "\",\r\n  \"developerId\": \"\"\r\n}");
-            request.Content = content;
+            request.Content = new StringContent("{\r\n  \"grantType\": \"refresh_token\",\r\n  \"token\": \"" +
+                                                apiloToken.RefreshToken + "\",\r\n  \"developerId\": \"\"\r\n}");
             using var response = await client.SendAsync(request);
             var resultString = await response.Content.ReadAsStringAsync();
 
@@ -1221,8 +1218,7 @@ namespace PelneRel
         private void bShowLogs_Click(object sender, EventArgs e)
         {
             // Each click opens a new, independent logs window.
-            var f = new LogsForm();
-            f.Show();
+            new LogsForm().Show();
         }
 
         private async void cbAddPtu_CheckedChanged(object sender, EventArgs e)

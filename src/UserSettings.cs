@@ -160,7 +160,7 @@ namespace PelneRel
 
                 if (CurrentSettings == null)
                 {
-                    await SqliteDB.InsertData((new UserSettings()));
+                    await SqliteDB.InsertData(new UserSettings());
                     CurrentSettings = (await SqliteDB.ReadData<UserSettings>()).FirstOrDefault();
                 }
 
@@ -186,7 +186,7 @@ namespace PelneRel
                     CurrentSettings = (await SqliteDB.ReadData<UserSettings>()).FirstOrDefault();
                     if(CurrentSettings == null)
                     {
-                        await SqliteDB.InsertData((new UserSettings()));
+                        await SqliteDB.InsertData(new UserSettings());
                         CurrentSettings = (await SqliteDB.ReadData<UserSettings>()).FirstOrDefault();
 
                     }
@@ -202,7 +202,7 @@ namespace PelneRel
                     CurrentSettings = (await SqliteDB.ReadData<UserSettings>()).FirstOrDefault();
                     if (CurrentSettings == null)
                     {
-                        await SqliteDB.InsertData((new UserSettings()));
+                        await SqliteDB.InsertData(new UserSettings());
                         CurrentSettings = (await SqliteDB.ReadData<UserSettings>()).FirstOrDefault();
 
                     }
@@ -217,7 +217,7 @@ namespace PelneRel
                     CurrentSettings = (await SqliteDB.ReadData<UserSettings>()).FirstOrDefault();
                     if (CurrentSettings == null)
                     {
-                        await SqliteDB.InsertData((new UserSettings()));
+                        await SqliteDB.InsertData(new UserSettings());
                         CurrentSettings = (await SqliteDB.ReadData<UserSettings>()).FirstOrDefault();
 
                     }
@@ -232,7 +232,7 @@ namespace PelneRel
                     CurrentSettings = (await SqliteDB.ReadData<UserSettings>()).FirstOrDefault();
                     if (CurrentSettings == null)
                     {
-                        await SqliteDB.InsertData((new UserSettings()));
+                        await SqliteDB.InsertData(new UserSettings());
                         CurrentSettings = (await SqliteDB.ReadData<UserSettings>()).FirstOrDefault();
                     }
                 }
@@ -244,7 +244,7 @@ namespace PelneRel
                     CurrentSettings = (await SqliteDB.ReadData<UserSettings>()).FirstOrDefault();
                     if (CurrentSettings == null)
                     {
-                        await SqliteDB.InsertData((new UserSettings()));
+                        await SqliteDB.InsertData(new UserSettings());
                         CurrentSettings = (await SqliteDB.ReadData<UserSettings>()).FirstOrDefault();
 
                     }
@@ -257,7 +257,7 @@ namespace PelneRel
                     CurrentSettings = (await SqliteDB.ReadData<UserSettings>()).FirstOrDefault();
                     if (CurrentSettings == null)
                     {
-                        await SqliteDB.InsertData((new UserSettings()));
+                        await SqliteDB.InsertData(new UserSettings());
                         CurrentSettings = (await SqliteDB.ReadData<UserSettings>()).FirstOrDefault();
 
                     }

@@ -234,9 +234,6 @@ namespace PelneRel.Printers
         {
             try
             {
-                // Buffer capacity for a 255-character caption.
-                StringBuilder capName = new StringBuilder(255);
-
                 // Cashier code is sent only when both register number and cashier name are set; a
                 // non-numeric register number throws here and the receipt is cancelled.
                 if (CurrentSettings.NumerKasy.Length > 0 && CurrentSettings.NazwaKasjera.Length > 0)
@@ -388,13 +385,12 @@ namespace PelneRel.Printers
                     // to five digits.
                     ret = xReceiptNumber();
                     string nn = ret.ToString("D5"); // numer paragonu
-                    string delimiter = "/";
                     // One is added to the last daily report number, giving the day the receipt
                     // belongs to, padded to four digits. Example: receipt 42 after report 17 gives
                     // "00042/0018".
                     ret = xDailyReportNumber() + 1;
                     string dnn = ret.ToString("D4"); // numer dnia paragonu
-                    string id = nn + delimiter + dnn;
+                    string id = nn + "/" + dnn;
                     return (1, id);
                 }
                 return (0, null);

@@ -103,10 +103,9 @@ namespace PelneRel.Printers
         {
             try
             {
-                int res = -1; // Result of lvPosnet.SendFrame function
                 string answer = null;
 
-                res = lvPosnet.SendFrame(requestId, requestParams);
+                int res = lvPosnet.SendFrame(requestId, requestParams);
                 if (CurrentSettings.Logi == 1)
                 {
                     Log("(" + requestId + ") " + requestParams + res.ToString(), "Frame");

@@ -61,8 +61,7 @@ namespace PelneRel.Printers
 		public string Frame(string request)
 		{
 			try{
-				int odpowiedz = -1;
-				odpowiedz = lvThermal.THLSend(request, 1, 1);
+				int odpowiedz = lvThermal.THLSend(request, 1, 1);
 				if (odpowiedz != 0)
 				{
 					throw new Exception("Błąd ramki: (" + request + ") = " + odpowiedz);
@@ -179,7 +178,7 @@ namespace PelneRel.Printers
 					throw new Exception(messageToShow);
 				}
 				else {
-					result = lvThermal.LBTRSHDR((short)(products.FindAll(p => p.Price_brutto > 0).Count), (short)(0), "", "", "");
+					result = lvThermal.LBTRSHDR((short)(products.FindAll(p => p.Price_brutto > 0).Count), 0, "", "", "");
 
 					decimal productsValue = 0;
 					decimal discounted = 0;
@@ -198,7 +197,7 @@ namespace PelneRel.Printers
 								productIsDiscounted = 2;
 							}
 
-							result = lvThermal.LBTRSLN((short)(i), productIsDiscounted, (short)(0), product.Name,
+							result = lvThermal.LBTRSLN((short)i, productIsDiscounted, 0, product.Name,
 								String.Format("{0:0.######}", product.Quantity).Replace(',', '.'),
 								GetPTULetter(product.Tax_rate),
 								String.Format("{0:0.00}", Math.Round(product.Price_brutto / 100, 2)).Replace(',', '.'),//Cena za SZTUKę
@@ -212,7 +211,7 @@ namespace PelneRel.Printers
 								throw new Exception("Błąd pozycji: LBTRSLN(" + product.Name + "," + product.Quantity.ToString("0.00").Replace(',', '.') + "," + GetPTULetter(product.Tax_rate) + "," + product.Price_brutto.ToString() + ") = " + result);
 							}
 							productsValue += (product.Quantity * (product.Price_brutto / 100));
-							productsValue -= Math.Round((decimal)productDiscountedValue, 2);
+							productsValue -= Math.Round(productDiscountedValue, 2);
 							i++;
 						}
 						else
@@ -245,7 +244,7 @@ namespace PelneRel.Printers
 					// rabat
 					if (discounted > 0 && discounted < productsValue)
 					{
-						result = lvThermal.THLAddRab((short)(3), (short)(0), discounted.ToString("0.00").Replace(',', '.'), "");
+						result = lvThermal.THLAddRab(3, 0, discounted.ToString("0.00").Replace(',', '.'), "");
 						if (result != 0)
 						{
 							throw new Exception("Błąd rabatu: " + receipt.NumerParagonu + "(" + receipt.NrZamowienia + ") = " + result);
@@ -271,7 +270,7 @@ namespace PelneRel.Printers
 						lvThermal.THLAddFormPlat(4, receipt.MetodaPlatnosci, doZaplaty.ToString("0.00").Replace(',', '.'));
 					}
 
-					result = lvThermal.LBTRXEND1((short)(1), (short)(0), (short)(0),
+					result = lvThermal.LBTRXEND1(1, 0, 0,
 						GetFooter(receipt),										//#0123456789#1234567890#
 						productsValue.ToString("0.00").Replace(',', '.'),		   //Kwota zaplacona
 						"",
