@@ -29,7 +29,7 @@ namespace PelneRel
             base.Commit(savedState);
             try
             {
-                FunctionOCX();
+                RegisterOcx();
             }
             catch (Exception ex)
             {
@@ -39,7 +39,7 @@ namespace PelneRel
 
         }
 
-        private void FunctionOCX(bool uninstall = false)
+        private void RegisterOcx(bool uninstall = false)
         {
             string args = uninstall ? "/u /s " : "/s ";
             Process.Start("regsvr32", args + $"\"{Path.GetDirectoryName(Context.Parameters["assemblypath"])}\\{"PosnetLib.ocx"}\"");
@@ -54,7 +54,7 @@ namespace PelneRel
         public override void Uninstall(IDictionary savedState)
         {
             base.Uninstall(savedState);
-            FunctionOCX(true);
+            RegisterOcx(true);
         }
 
         protected override void Dispose(bool disposing)

@@ -35,7 +35,7 @@ namespace PelneRel
             base.Commit(savedState);
             try
             {
-                FunctionOCX();
+                RegisterOcx();
             }
             catch (Exception e)
             {
@@ -48,11 +48,11 @@ namespace PelneRel
         /// /s keeps regsvr32 silent and /u unregisters. Process.Start does not wait, so a failing
         /// registration is not detected here.
         /// </summary>
-        private void FunctionOCX(bool uninstall = false)
+        private void RegisterOcx(bool uninstall = false)
         {
-            string cmd = uninstall ? "/u /s " : "/s ";
-            Process.Start("regsvr32", cmd + string.Format("\"{0}\\{1}\"", Path.GetDirectoryName(Context.Parameters["assemblypath"]), "PosnetLib.ocx"))?.Dispose();
-            Process.Start("regsvr32", cmd + string.Format("\"{0}\\{1}\"", Path.GetDirectoryName(Context.Parameters["assemblypath"]), "ThermalLib.ocx"))?.Dispose();
+            string args = uninstall ? "/u /s " : "/s ";
+            Process.Start("regsvr32", args + string.Format("\"{0}\\{1}\"", Path.GetDirectoryName(Context.Parameters["assemblypath"]), "PosnetLib.ocx"))?.Dispose();
+            Process.Start("regsvr32", args + string.Format("\"{0}\\{1}\"", Path.GetDirectoryName(Context.Parameters["assemblypath"]), "ThermalLib.ocx"))?.Dispose();
         }
 
         public override void Rollback(System.Collections.IDictionary savedState)
@@ -66,7 +66,7 @@ namespace PelneRel
         public override void Uninstall(System.Collections.IDictionary savedState)
         {
             base.Uninstall(savedState);
-            FunctionOCX(true);
+            RegisterOcx(true);
         }
 
         protected override void Dispose(bool disposing)

@@ -131,8 +131,7 @@ namespace PelneRel.Database
         {
             using (var cnn = connection)
             {
-                var logs = cnn.QueryAsync<Log>("Select * from logs order by ID DESC LIMIT @count", new { count = count });
-                return logs;
+                return cnn.QueryAsync<Log>("Select * from logs order by ID DESC LIMIT @count", new { count });
             }
         }
 
@@ -140,8 +139,7 @@ namespace PelneRel.Database
         {
             using (var cnn = connection)
             {
-                var tokens = cnn.QueryAsync<OauthToken>("Select * from OauthTokens where ApplicationType = @appType", new { appType = (int)type });
-                return tokens;
+                return cnn.QueryAsync<OauthToken>("Select * from OauthTokens where ApplicationType = @appType", new { appType = (int)type });
             }
         }
     }
