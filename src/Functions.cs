@@ -512,7 +512,7 @@ namespace PelneRel
         {
             try
             {
-                if (client == null | forceInit)
+                if (client == null || forceInit)
                 {
                     InitApi();
                 }
@@ -581,7 +581,7 @@ namespace PelneRel
         {
             try
             {
-                if (client == null | forceInit)
+                if (client == null || forceInit)
                 {
                     InitApi();
                 }
