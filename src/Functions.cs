@@ -486,11 +486,11 @@ namespace PelneRel
 
                         // A form-encoded body, not JSON. The date is the current UTC time in Unix
                         // seconds.
-                        string form = $"receipt_id={receipt.IdParagonu}&receipt_nr={receipt.NumerParagonu}&date={DateTimeOffset.UtcNow.ToUnixTimeSeconds()}&printer_error={(receiptStatus <= 0 ? "true" : "false")}";
-                        Logs(form);
+                        string formparams = $"receipt_id={receipt.IdParagonu}&receipt_nr={receipt.NumerParagonu}&date={DateTimeOffset.UtcNow.ToUnixTimeSeconds()}&printer_error={(receiptStatus <= 0 ? "true" : "false")}";
+                        Logs(formparams);
                         // API returns null on any HTTP or parse failure, so this retries once a
                         // second while printing runs, without holding the calling thread.
-                        while (await API($"setOrderReceipt", form, HttpMethod.Post, false) == null && MainForm.printReceiptTimer != null)
+                        while (await API($"setOrderReceipt", formparams, HttpMethod.Post, false) == null && MainForm.printReceiptTimer != null)
                         {
                             await Task.Delay(1000);
                         }
